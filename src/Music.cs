@@ -24,7 +24,7 @@ public class Music : Singleton<Music>
     /// </summary>
     public double notePerMilliSec { get; private set; }
 
-    public double currentMilliSec => audioSource.time * 1000d;
+    public double currentMilliSec => audioSource.timeSamples * 1000d / audioSource.clip.frequency;
     public int currentSample => audioSource.timeSamples;
 
     private AudioSource audioSource;
