@@ -189,7 +189,7 @@ public class PlayScene
         return (RectTransform)go.transform;
     }
 
-    static T Make<T>(Transform parent, string name, params (string field, object value)[] fields) where T : Component
+    public static T Make<T>(Transform parent, string name, params (string field, object value)[] fields) where T : Component
     {
         T component = Child(parent, name).gameObject.AddComponent<T>();
         Set(component, fields);
@@ -197,7 +197,7 @@ public class PlayScene
     }
 
     // Sets serialized fields, private ones included, as the scene file would.
-    static void Set(object target, params (string field, object value)[] fields)
+    public static void Set(object target, params (string field, object value)[] fields)
     {
         foreach (var (field, value) in fields)
         {
