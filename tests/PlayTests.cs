@@ -129,12 +129,17 @@ public class PlayTests
     [Fact]
     public void PlusModeNarrowsTheWindowsAndCountsBadAsAMiss()
     {
-        // 50 ms early and 83 ms late: Perfect and Good in normal play.
-        PlayScene scene = Play(new[] { Single(0, 1000), Single(1, 2000) }, new[] { Key(950, KeyCode.D), Key(2080, KeyCode.F) },
+        // 50 ms early and 83 ms late: Perfect and Good in normal play; the long note's last tick waits for its release.
+        PlayScene scene = Play(new[] { Single(0, 1000), Single(1, 2000), Long(2, 3000, 4000) },
+            new[] { Key(950, KeyCode.D), Key(2080, KeyCode.F), Key(3000, KeyCode.J), Key(4050, KeyCode.J, false) },
             new Closet { gameMode = GAMEMODE.PLUS });
         scene.Run();
-        Assert.Equal(new[] { "judge 950 Good combo 1", "judge 2083 Miss combo 0" }, scene.lines);
-        Assert.Equal(new[] { 0, 1, 1, 0, 0 }, Judgement.result.judgeCounts);
+        Assert.Equal(new[]
+        {
+            "judge 950 Good combo 1", "judge 2083 Miss combo 0",
+            "judge 3000 Perfect combo 1", "judge 3500 Perfect combo 2", "judge 4050 Perfect combo 3",
+        }, scene.lines);
+        Assert.Equal(new[] { 1, 1, 1, 0, 0 }, Judgement.result.judgeCounts);
     }
 
     [Theory]
@@ -158,12 +163,12 @@ public class PlayTests
     [Fact]
     public void HitSoundSkipsChordsAndRollsButNotALaterNote()
     {
-        // Two notes that start together, one 17 ms after them, and one 500 ms later.
-        PlayScene scene = Play(new[] { Single(0, 1000), Single(1, 1000), Single(2, 1017), Single(3, 1500) },
-            new[] { Key(1000, KeyCode.D), Key(1010, KeyCode.F), Key(1030, KeyCode.J), Key(1500, KeyCode.K) });
+        // Two notes that start together pressed 50 ms apart, a roll 17 ms later, and a note 500 ms later.
+        PlayScene scene = Play(new[] { Single(0, 1000), Single(1, 1000), Single(2, 1067), Single(3, 1500) },
+            new[] { Key(1000, KeyCode.D), Key(1050, KeyCode.F), Key(1067, KeyCode.J), Key(1500, KeyCode.K) });
         int frameSamples = 44100 / 60;
-        scene.Run(1040);
-        Assert.Equal(3 * frameSamples, scene.hitSound.timeSamples);
+        scene.Run(1070);
+        Assert.Equal(5 * frameSamples, scene.hitSound.timeSamples);
         scene.Run(1510);
         Assert.Equal(frameSamples, scene.hitSound.timeSamples);
     }
