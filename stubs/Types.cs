@@ -84,7 +84,6 @@ namespace UnityEngine
 
         public AudioClip clip;
         public int timeSamples { get; private set; }
-        public float time => clip is null ? 0 : (float)timeSamples / clip.frequency;
         public bool isPlaying => playing.Contains(this);
 
         /// <summary>Plays the clip from its start.</summary>
