@@ -35,7 +35,7 @@ namespace UnityEngine
             CallStarted("Update");
             CallStarted("LateUpdate");
             foreach (Coroutine c in coroutines.ToArray())
-                if (c.owner.destroyed || !c.owner.gameObject.activeInHierarchy)
+                if (!c.owner.gameObject.activeInHierarchy)
                     coroutines.Remove(c);
                 else if (c.frame < frameCount && !c.routine.MoveNext())
                     coroutines.Remove(c);
@@ -55,7 +55,7 @@ namespace UnityEngine
         static void CallStarted(string name)
         {
             foreach (MonoBehaviour behaviour in behaviours.ToArray())
-                if (behaviour.started && !behaviour.destroyed && behaviour.isActiveAndEnabled)
+                if (behaviour.started && behaviour.isActiveAndEnabled)
                     Call(behaviour, name);
         }
 

@@ -176,7 +176,7 @@ namespace UnityEngine
 
         internal void Wake()
         {
-            if (awoken || destroyed) return;
+            if (awoken) return;
             awoken = true;
             Engine.behaviours.Add(this);
             Engine.Call(this, "Awake");
