@@ -118,8 +118,9 @@ public abstract class Generator : MonoBehaviour
         gearBack.Setup(false);
         gearBack.SetupButtons(gearBase.GetGearButtons());
         judgement.SetupJudgeLine(gearBack.GetJudgeLines());
-        // Created in Awake rather than Start because SetupGenerator clears it and may be called
+        // Created in Awake rather than Start because SetupGenerator clears them and may be called
         // before Start runs.
+        noteList = new List<Note>();
         showingNote = new List<Note>();
     }
 
@@ -129,7 +130,6 @@ public abstract class Generator : MonoBehaviour
         // Caches the real transform in the field that hides Component.transform; Start must run
         // before any movement or visibility method uses it.
         transform = base.transform;
-        noteList = new List<Note>();
         rect = GetComponent<RectTransform>();
         notePrefab.gameObject.SetActive(false);
         // Places the sync bar before the first frame, because the subclass start may depend on it.

@@ -29,18 +29,22 @@ public class Music : Singleton<Music>
 
     private AudioSource audioSource;
     private VideoPlayer videoPlayer;
+    private AudioClip clip;
     private double heightPerMilliSec;
 
     public void InitMusic(AudioSource audioSource, VideoPlayer videoPlayer)
     {
         this.audioSource = audioSource;
         this.videoPlayer = videoPlayer;
+        // The chart may be set up first, while the scene is still waking.
+        audioSource.clip = clip;
     }
 
     public void SetupMusic(MusicBundle bundle)
     {
         sheet = bundle.sheet;
-        audioSource.clip = bundle.clip;
+        clip = bundle.clip;
+        if (audioSource != null) audioSource.clip = clip;
         maxTime = bundle.clip.length;
         maxSample = bundle.clip.samples;
         endMilliSec = maxTime * 1000d;
@@ -53,7 +57,8 @@ public class Music : Singleton<Music>
     {
         isSetMusic = false;
         sheet = null;
-        if (audioSource != null) OnStopMusic();
+        clip = null;
+        OnStopMusic();
     }
 
     public void OnPlayMusic()
@@ -64,6 +69,7 @@ public class Music : Singleton<Music>
 
     public void OnStopMusic()
     {
+        if (audioSource == null) return;
         audioSource.Stop();
         videoPlayer.Stop();
     }

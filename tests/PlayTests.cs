@@ -56,6 +56,16 @@ public class PlayTests
     }
 
     [Fact]
+    public void SetupGeneratorBeforeStartStillPlaysTheChart()
+    {
+        PlayScene scene = Play(new[] { Single(0, 1000) }, new[] { Key(1000, KeyCode.D) });
+        Generator.Instance.SetupGenerator(User.Instance.selectedBundle);
+        Engine.Frame(PlayScene.FRAME);
+        scene.Run();
+        Assert.Equal(new[] { "judge 1000 Perfect combo 1" }, scene.lines);
+    }
+
+    [Fact]
     public void ShowingNoteShowsANoteOnlyInsideTheBand()
     {
         PlayScene scene = Play(new[] { Single(0, 3000) }, NoKeys, speed: 1);
