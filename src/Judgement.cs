@@ -227,12 +227,12 @@ public class Judgement : Singleton<Judgement>
             if (lastNoteTime < notes[i].data.tailMilliSec)
                 lastNoteTime = notes[i].data.tailMilliSec;
         }
-        // The end of judging is the last tail plus the Miss window, capped at the clip length.
-        // With no notes it becomes -2000 plus Miss, so judging ends immediately.
+        // The end of judging is the last tail plus two Miss windows, as long as a held long note is
+        // still judged, capped at the clip length. With no notes judging ends immediately.
         if (lastNoteTime > maxMilliSec)
             lastNoteMilliSec = maxMilliSec;
         else
-            lastNoteMilliSec = lastNoteTime + judgeMillSec[JUDGE.Miss];
+            lastNoteMilliSec = lastNoteTime + judgeMillSec[JUDGE.Miss] * 2;
 
         isSetupJudgement = true;
 

@@ -19,7 +19,7 @@ namespace UnityEngine
         static int frameCount;
 
         /// <summary>
-        /// One frame: Start for behaviours that have not started, then Update, LateUpdate, the coroutines,
+        /// One frame: Start for behaviours that have not started, then Update, the coroutines, LateUpdate,
         /// and the playing audio moves on by deltaTime.
         /// </summary>
         public static void Frame(float deltaTime)
@@ -33,12 +33,12 @@ namespace UnityEngine
                     Call(behaviour, "Start");
                 }
             CallStarted("Update");
-            CallStarted("LateUpdate");
             foreach (Coroutine c in coroutines.ToArray())
                 if (!c.owner.gameObject.activeInHierarchy)
                     coroutines.Remove(c);
                 else if (c.frame < frameCount && !c.routine.MoveNext())
                     coroutines.Remove(c);
+            CallStarted("LateUpdate");
             AudioSource.Advance(deltaTime);
             Input.down.Clear();
         }

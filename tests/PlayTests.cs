@@ -150,6 +150,11 @@ public class PlayTests
             "judge 3000 Perfect combo 1", "judge 3500 Perfect combo 2", "judge 4050 Perfect combo 3",
         }, scene.lines);
         Assert.Equal(new[] { 1, 1, 1, 0, 0 }, Judgement.result.judgeCounts);
+
+        // The last long note held past its tail and one Miss window is still judged before the end.
+        scene = Play(new[] { Long(0, 1000, 2000) }, new[] { Key(1000, KeyCode.D), Key(2150, KeyCode.D, false) }, new Closet { gameMode = GAMEMODE.PLUS });
+        scene.Run();
+        Assert.Equal("result test score 1000000 rate 100 maxCombo 3 Perfect 1 Good 0 Bad 0 Poor 0 Miss 0 speed 3", scene.Result());
     }
 
     [Theory]
