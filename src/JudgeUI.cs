@@ -42,7 +42,7 @@ public class JudgeUI : Singleton<JudgeUI>
         anim.Play();
         
         JudgeColor judgeColor = judgeColors[index];
-        judgeText.colorGradient = new VertexGradient(judgeColor.upColor, judgeColor.downColor, Color.white, Color.white);
+        judgeText.colorGradient = new VertexGradient(judgeColor.upColor, judgeColor.upColor, judgeColor.downColor, judgeColor.downColor);
 
         showTime = 1.5f;
     }
