@@ -222,6 +222,7 @@ public abstract class Generator : MonoBehaviour
         newNote.gameObject.SetActive(true);
         newNote.SetNote(music.sheet.key, data, isEditMode);
         noteList.Add(newNote);
+        showingNote.Add(newNote);
 
         //정렬 패치
         var ns = noteList.ToArray();
