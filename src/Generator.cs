@@ -265,7 +265,7 @@ public abstract class Generator : MonoBehaviour
         //재생중인 낙하 노트 NoteData 및 transform 재설정
         foreach (var note in showingNote)
         {
-            note.ResyncPositoin(moveMilliSec, transform.localPosition);
+            note.ResyncPosition(moveMilliSec, transform.localPosition);
         }
 
         beatManager.OnMove();
@@ -299,7 +299,7 @@ public abstract class Generator : MonoBehaviour
                 {
                     // Resynced before it becomes active, so a note that was off while the scroller
                     // moved appears at the right spot.
-                    note.ResyncPositoin(moveMilliSec, transform.localPosition);
+                    note.ResyncPosition(moveMilliSec, transform.localPosition);
                     note.gameObject.SetActive(true);
                     showingNote.Add(note);
                 }

@@ -50,7 +50,7 @@ public class Note : MonoBehaviour
     /// <summary>
     /// 스크롤러가 다시 맞춰졌을 때, 현재 배속의 높이에 다시 놓음
     /// </summary>
-    public void ResyncPositoin(double milliSec, Vector3 parentPosition)
+    public void ResyncPosition(double milliSec, Vector3 parentPosition)
     {
         UpdatePosition();
     }
